@@ -137,9 +137,9 @@ namespace EchoReflection.Presentation
             if (hintText != null && teachingBanner != null)
             {
                 string prompt = teachingBanner.text;
-                // The skip prompt is added only for Assisted teaching levels. Otherwise the banner
+                // The skip prompt is added only for Autoplay teaching levels. Otherwise the banner
                 // text is mirrored unchanged.
-                if (levelLoader.CurrentLevel != null && levelLoader.CurrentLevel.TeachingMode == TeachingMode.Assisted)
+                if (levelLoader.CurrentLevel != null && levelLoader.CurrentLevel.TeachingMode == LevelTeachingMode.Autoplay)
                 {
                     prompt += "     //     SPACE / GAMEPAD A TO SKIP";
                 }
@@ -197,8 +197,8 @@ namespace EchoReflection.Presentation
         {
             // Any actor that is not the RealCharacterController is labelled ECHO.
             string actorName = actor is RealCharacterController ? "PRIME" : "ECHO";
-            string role = node.Role == MomentumNodeRole.Booster ? "IMPULSE +" : "STABILIZED";
-            Color color = node.Role == MomentumNodeRole.Booster
+            string role = node.Role == MomentumNodeRole.Impulse ? "IMPULSE +" : "STABILIZED";
+            Color color = node.Role == MomentumNodeRole.Impulse
                 ? new Color(0.2f, 0.96f, 1f)
                 : new Color(1f, 0.55f, 0.24f);
             ShowNotification($"{actorName}  //  {role}", color);

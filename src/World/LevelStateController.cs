@@ -180,7 +180,7 @@ namespace EchoReflection.World
                 {
                     // Only Real-lane collectibles count toward the objective; reflection-lane
                     // pickups are logged but never required.
-                    if (interaction != null && interaction.Lane == WorldLane.Real && interaction.Role == WorldInteractionRole.Collectible)
+                    if (interaction != null && interaction.Lane == WorldLane.Real && interaction.Role == InteractionRole.Collectible)
                         required++;
                 }
             }
