@@ -97,7 +97,8 @@ namespace EchoReflection
 
         /// <summary>
         /// Guided: a hazard to jump, a shard, an impulse and a stabilizer node, a gap over fail zones,
-        /// a second shard and the goals, with hints that change along the way.
+        /// a second shard and the goals, with hints that change along the way. The echo starts one
+        /// step ahead, so a late jump that clears the real hazard lands the echo on its counterpart.
         /// </summary>
         private LevelContent BuildSecondLevel(Transform templates)
         {
@@ -122,12 +123,12 @@ namespace EchoReflection
                 prime,
                 echo,
                 Child("Real Spawn", prime, -8f, 0f).transform,
-                Child("Echo Spawn", echo, -8f, 0f).transform,
+                Child("Echo Spawn", echo, -7f, 0f).transform,
                 13.2f,
                 new[] { -3f, 3f, 8f, 12f },
                 new[]
                 {
-                    "JUMP THE HAZARD  •  SPACE",
+                    "JUMP THE HAZARD EARLY  •  YOUR ECHO STARTS A STEP AHEAD",
                     "TAKE THE SHARD, THEN RIDE THE IMPULSE NODE",
                     "THE STABILIZER DAMPS YOUR SPEED",
                     "JUMP THE GAP  •  YOUR ECHO FOLLOWS 2s LATER",
