@@ -185,9 +185,12 @@ namespace EchoReflection.Characters
         {
             deceleration = Mathf.Max(0f, groundStopRate);
             airDeceleration = Mathf.Max(0f, airStopRate);
-            // Only the stored value changes here; the collider material built in Awake keeps its
-            // friction.
             surfaceFriction = Mathf.Clamp01(friction);
+            // Before Awake there is no material yet; Awake builds it from the stored value.
+            if (runtimeSurfaceMaterial != null)
+            {
+                runtimeSurfaceMaterial.friction = surfaceFriction;
+            }
         }
 
         /// <summary>Sets the time scale applied to this actor's movement.</summary>

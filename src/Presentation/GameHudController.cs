@@ -82,27 +82,27 @@ namespace EchoReflection.Presentation
 
         private void Start()
         {
-            if (levelLoader is null)
+            if (levelLoader == null)
             {
                 levelLoader = Object.FindFirstObjectByType<LevelLoader>();
             }
 
-            if (levelState is null)
+            if (levelState == null)
             {
                 levelState = Object.FindFirstObjectByType<LevelStateController>();
             }
 
-            if (inputRecorder is null)
+            if (inputRecorder == null)
             {
                 inputRecorder = Object.FindFirstObjectByType<EchoInputRecorder>();
             }
 
-            if (realCharacter is null)
+            if (realCharacter == null)
             {
                 realCharacter = Object.FindFirstObjectByType<RealCharacterController>();
             }
 
-            if (echoCharacter is null)
+            if (echoCharacter == null)
             {
                 echoCharacter = Object.FindFirstObjectByType<ReflectionCharacterController>();
             }

@@ -1,7 +1,9 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using EchoReflection.Presentation;
 using EchoReflection.World;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -68,6 +70,25 @@ namespace EchoReflection.Tests
             }
 
             Assert.InRange(highest, 1.7f, 2f);
+
+            Game.Real.ConfigureMomentum(45f, 12f, 0.2f);
+            Assert.Equal(0.2f, Game.Real.GetComponent<Collider2D>().sharedMaterial.friction);
+        }
+
+        [Fact]
+        public void HudLooksUpAReferenceThatWasDestroyed()
+        {
+            var game = new Game(1);
+            GameObject gone = new GameObject("Gone");
+            gone.SetActive(false);
+            LevelLoader staleLoader = gone.AddComponent<LevelLoader>();
+            Object.Destroy(gone);
+            game.Play("1");
+
+            GameHudController hud = new GameObject("Second HUD").AddComponent<GameHudController>();
+            hud.Configure(staleLoader, null, null, null, null, null);
+            game.Play("1");
+            Assert.Contains(hud.GetComponentsInChildren<Text>(true), text => text.text == "ORBIT 02   //   MOMENTUM GAP");
         }
 
         [Fact]
