@@ -50,6 +50,8 @@ namespace EchoReflection.World
             role = configuredRole;
             pairId = configuredPairId;
             visualRoot = configuredVisualRoot;
+            if (visualRoot != null)
+                baseScale = visualRoot.transform.localScale;
             impulseSpeed = Mathf.Max(0f, configuredImpulseSpeed);
             maximumSpeed = Mathf.Max(0.1f, configuredMaximumSpeed);
             stabilizerMultiplier = Mathf.Clamp01(configuredStabilizerMultiplier);
