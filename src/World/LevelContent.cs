@@ -41,8 +41,8 @@ namespace EchoReflection.World
         /// <summary>
         /// Throws if the spawn transform was never assigned.
         /// </summary>
-        public Vector2 RealSpawnPosition => (Vector2)realSpawn.position;
-        public Vector2 EchoSpawnPosition => (Vector2)echoSpawn.position;
+        public Vector2 RealSpawnPosition => realSpawn.position;
+        public Vector2 EchoSpawnPosition => echoSpawn.position;
         public float AutoplayDuration => autoplayDuration;
         public float[] HintThresholds => hintThresholds;
         public string[] HintMessages => hintMessages;
