@@ -189,8 +189,8 @@ namespace EchoReflection.Presentation
 
             // Unscaled time keeps the fade running even when timeScale is 0. Alpha stays 1 until
             // the last third of a second, then falls: 0.2 s left gives alpha 0.6.
-            float notificationAlpha = notificationUntil - Time.unscaledTime;
-            notificationGroup.alpha = notificationAlpha <= 0f ? 0f : Mathf.Clamp01(notificationAlpha * 3f);
+            float notificationTimeLeft = notificationUntil - Time.unscaledTime;
+            notificationGroup.alpha = notificationTimeLeft <= 0f ? 0f : Mathf.Clamp01(notificationTimeLeft * 3f);
         }
 
         private void HandleMomentumNode(MomentumNode2D node, CharacterController2D actor)
